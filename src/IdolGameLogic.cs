@@ -35,6 +35,9 @@ public class IdolGameLogic : MonoBehaviour
     {
         audio = GetComponent<AudioSource>();
         player = GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerMovement>();
+        // The candle and puddle events are static and outlive a reload: no curse carries over.
+        Candle.onLeaveCandle = null;
+        PuddleNear.onLeavePuddle = null;
         GotoTitles();
     }
 

@@ -27,6 +27,7 @@ public class PuddleNear : MonoBehaviour {
             {
                 onLeavePuddle(splash.splashedInIt);
             }
+            splash.splashedInIt = false;
         }
     }
 }
