@@ -12,6 +12,8 @@ using UnityEngine.UI;
 /// </summary>
 public static class Program
 {
+    private static IdolGameLogic Logic => GameObject.FindGameObjectWithTag("GameController").GetComponent<IdolGameLogic>();
+
     public static void Main()
     {
         Run(Console.In);
@@ -45,15 +47,14 @@ public static class Program
     /// </summary>
     public static void Command(string line)
     {
-        IdolGameLogic logic = GameObject.FindGameObjectWithTag("GameController").GetComponent<IdolGameLogic>();
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (line.Trim() == "play")
         {
-            logic.GotoInstructions();
+            Logic.GotoInstructions();
         }
         else if (line.Trim() == "quit")
         {
-            logic.QuitGame();
+            Logic.QuitGame();
         }
         else
         {
@@ -68,7 +69,7 @@ public static class Program
 
     public static string Screen()
     {
-        IdolGameLogic logic = GameObject.FindGameObjectWithTag("GameController").GetComponent<IdolGameLogic>();
+        IdolGameLogic logic = Logic;
         GameObject[] screens = { logic.titleScreen, logic.instructionsScreen, logic.gameScreen, logic.deathScreen };
         List<string> lines = new List<string>
         {
