@@ -120,17 +120,9 @@ namespace UnityEngine
                 foreach (Collider2D trigger in colliders.Where(c => c.isTrigger).Union(box.triggersTouched).ToList())
                 {
                     bool touching = trigger.gameObject.activeInHierarchy && trigger.Overlaps(box);
-                    if (touching != box.triggersTouched.Contains(trigger))
+                    if (touching ? box.triggersTouched.Add(trigger) : box.triggersTouched.Remove(trigger))
                     {
                         string message = touching ? "OnTriggerEnter2D" : "OnTriggerExit2D";
-                        if (touching)
-                        {
-                            box.triggersTouched.Add(trigger);
-                        }
-                        else
-                        {
-                            box.triggersTouched.Remove(trigger);
-                        }
                         Engine.Send(trigger.gameObject, message, box);
                         Engine.Send(box.gameObject, message, trigger);
                     }
