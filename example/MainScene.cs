@@ -43,7 +43,7 @@ public static class MainScene
         movement.y_jump_velocity = 15;
 
         Box("Floor", "Untagged", 7.5f, -1.75f, 34, 1, false);
-        Box("Left Wall", "Untagged", -9, 3, 1, 10, false);
+        Box("Left Wall", "Untagged", -10, 3, 1, 10, false);
         Box("Right Wall", "Untagged", 24.5f, 3, 1, 10, false);
         Box("Ladder", "Ladder", 21, 2.75f, 1, 8, true);
         Box("Crate", "Untagged", -7.5f, 0, 1, 2, true).AddComponent<Crate>();

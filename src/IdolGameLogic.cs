@@ -55,7 +55,7 @@ public class IdolGameLogic : MonoBehaviour
         gameScreen.SetActive(false);
         instructionsScreen.SetActive(true);
         deathScreen.SetActive(false);
-        // This coroutine is never stopped, so it may call GotoGame again later and reset health.
+        // The coroutine ends with the first click, Space or Return, the only way on from here.
         StartCoroutine(GameAfterClick(instructionsPauseLength));
     }
 
@@ -79,13 +79,13 @@ public class IdolGameLogic : MonoBehaviour
     }
 
     /// <summary>
-    /// Any of E, Return or Space starts the game and resets health to startingHealth, even during
-    /// play. Escape reloads the scene.
+    /// On the title, any of E, Return or Space starts the game and resets health to startingHealth.
+    /// Escape reloads the scene.
     /// </summary>
     void OnGUI()
     {
         Event e = Event.current;
-        if (e.type == EventType.KeyDown)
+        if (e.type == EventType.KeyDown && titleScreen.activeSelf)
         {
             if (e.keyCode == KeyCode.E || e.keyCode == KeyCode.Return || e.keyCode == KeyCode.Space)
             {

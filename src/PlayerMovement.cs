@@ -63,9 +63,9 @@ public class PlayerMovement : MonoBehaviour
         Vector3 p = t.position;
         p.x += 8;
         p.y -= 5.58f;
-        // For negative coordinates, % keeps the sign, so the snap rounds toward zero instead of
-        // down.
-        cam_t.position = new Vector3((p.x - (p.x % (16))), (p.y - (p.y % 9.58f)), -10);
+        // x snaps down, left of the start too. For y, % keeps the sign and rounds toward zero,
+        // which with the -5.58 offset keeps the start room's floor in the room at 0.
+        cam_t.position = new Vector3((p.x - Mathf.Repeat(p.x, 16)), (p.y - (p.y % 9.58f)), -10);
         
     }
 
@@ -120,7 +120,10 @@ public class PlayerMovement : MonoBehaviour
                         if (Input.GetKeyDown(KeyCode.D) || Input.GetKey(KeyCode.D))
                         {
                             r2d.AddForce(new Vector2(x_movement_velocity, 0f), ForceMode2D.Impulse);
-                            playerMode = PlayerMode.RUNNING;
+                            if (playerMode != PlayerMode.JUMPING)
+                            {
+                                playerMode = PlayerMode.RUNNING;
+                            }
                         }
                     }
                     if (x < max_x_velocity)
@@ -128,7 +131,10 @@ public class PlayerMovement : MonoBehaviour
                         if (Input.GetKeyDown(KeyCode.A) || Input.GetKey(KeyCode.A))
                         {
                             r2d.AddForce(new Vector2(-x_movement_velocity, 0f), ForceMode2D.Impulse);
-                            playerMode = PlayerMode.RUNNING;
+                            if (playerMode != PlayerMode.JUMPING)
+                            {
+                                playerMode = PlayerMode.RUNNING;
+                            }
                         }
                     }
                 }
@@ -157,9 +163,8 @@ public class PlayerMovement : MonoBehaviour
                     fallHeight = (fallOriginY - t.position.y);
                 }
                 anim.Play("PlayerFalling");
-                // Either condition ends the fall, so pausing mid-air or hitting a wall can report
-                // a fall before the actual landing.
-                if (y <= 0.1f || touchingFloor)
+                // Only a landing ends the fall: a pause mid-air or a feet ray on a wall does not.
+                if (y <= 0.1f && touchingFloor)
                 {
                     if (onFall != null)
                     {
@@ -190,7 +195,10 @@ public class PlayerMovement : MonoBehaviour
                     if (Input.GetKeyDown(KeyCode.D) || Input.GetKey(KeyCode.D))
                     {
                         r2d.AddForce(new Vector2(x_movement_velocity, 0f), ForceMode2D.Impulse);
-                        playerMode = PlayerMode.RUNNING;
+                        if (playerMode != PlayerMode.JUMPING)
+                        {
+                            playerMode = PlayerMode.RUNNING;
+                        }
                     }
                 }
                 if (x < max_x_velocity)
@@ -198,10 +206,15 @@ public class PlayerMovement : MonoBehaviour
                     if (Input.GetKeyDown(KeyCode.A) || Input.GetKey(KeyCode.A))
                     {
                         r2d.AddForce(new Vector2(-x_movement_velocity, 0f), ForceMode2D.Impulse);
-                        playerMode = PlayerMode.RUNNING;
+                        if (playerMode != PlayerMode.JUMPING)
+                        {
+                            playerMode = PlayerMode.RUNNING;
+                        }
                     }
                 }
-                if (r2d.velocity.magnitude <= 0.1f)
+                // Vertical speed without a jump means the player ran off an edge: idle starts the
+                // fall next step.
+                if (r2d.velocity.magnitude <= 0.1f || y > 0.1f)
                 {
                     playerMode = PlayerMode.IDLE;
                 }

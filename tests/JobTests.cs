@@ -133,16 +133,28 @@ public class JobTests
         Assert.True(peak > 2);
         Assert.Equal(peak, reported, 3);
         Assert.Equal(0, Player.position.y, 3);
+        reported = 0;
+        Play("W D", "60");
+        Assert.True(reported > 2);
+        reported = 0;
+        Play("A 250", "W A", "A 60");
+        Assert.True(reported > 2);
     }
 
     [Fact]
     public void ClimbsHangsAndFallsOffTheLadder()
     {
-        float fall = 0;
-        Player.GetComponent<PlayerMovement>().onFall += height => fall = height;
+        List<float> falls = new List<float>();
+        Player.GetComponent<PlayerMovement>().onFall += falls.Add;
+        Play("D 10");
+        // Lifted mid-run, as if the floor ended: running off an edge is a fall.
+        Player.position.y += 3;
+        Play("D 60");
         float top = Climb(KeyCode.D, 40);
         Assert.True(top > 1.5f);
-        Assert.InRange(fall, top - 0.1f, top);
+        Assert.Equal(2, falls.Count);
+        Assert.InRange(falls[0], 2.5f, 3);
+        Assert.Equal(top, falls[1], 2);
         Assert.Equal(0, Player.position.y, 3);
         Assert.Equal(5, Player.GetComponent<Rigidbody2D>().gravityScale);
     }
@@ -154,6 +166,8 @@ public class JobTests
         Assert.Contains("camera (0.00, 0.00)", Program.Screen());
         Until(() => Player.position.x > 8.2f, KeyCode.D);
         Assert.Contains("camera (16.00, 0.00)", Program.Screen());
+        Until(() => Player.position.x < -8.2f, KeyCode.A);
+        Assert.Contains("camera (-16.00, 0.00)", Program.Screen());
     }
 
     [Fact]
@@ -185,6 +199,8 @@ public class JobTests
         Collect(-4);
         Play("W", "40");
         Assert.Contains("Grounded are my followers!", Announced);
+        Play("30", "Space");
+        Assert.Equal(80, HealthBar);
     }
 
     [Fact]

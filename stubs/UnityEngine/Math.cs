@@ -45,6 +45,8 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Abs(float f) => System.Math.Abs(f);
+
+        public static float Repeat(float t, float length) => t - (float)System.Math.Floor(t / length) * length;
     }
 
     public struct Color
