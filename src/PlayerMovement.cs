@@ -291,12 +291,12 @@ public class PlayerMovement : MonoBehaviour
         }
         else if (other.CompareTag("Interact"))
         {
-            IInteractable addop = other.GetComponent<IInteractable>();
+            IInteractable interactable = other.GetComponent<IInteractable>();
             // The duplicate check stops repeated triggers from the same object from sending
             // Interact twice.
-            if (addop != null && currentInteractables.IndexOf(addop) < 0)
+            if (interactable != null && currentInteractables.IndexOf(interactable) < 0)
             {
-                currentInteractables.Add(addop);
+                currentInteractables.Add(interactable);
                 ListInteractables();
             }
         }
@@ -316,10 +316,10 @@ public class PlayerMovement : MonoBehaviour
         }
         else if (other.CompareTag("Interact"))
         {
-            IInteractable addop = other.GetComponent<IInteractable>();
-            if (addop != null)
+            IInteractable interactable = other.GetComponent<IInteractable>();
+            if (interactable != null)
             {
-                currentInteractables.Remove(addop);
+                currentInteractables.Remove(interactable);
                 ListInteractables();
             }
         }
