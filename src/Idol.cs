@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// Idol on the map; when collected it hides, applies its effects to the player, shows its rules
+/// in the UI and throws lightning for each broken rule.
+/// </summary>
 public class Idol : MonoBehaviour, IInteractable
 {
-    /// <summary>
-    /// Idol on the map; when collected it hides, applies its effects to the player, shows its rules
-    /// in the UI and throws lightning for each broken rule.
-    /// </summary>
     public string idolName;
     public IdolEffect[] effects;
     public Transform lightningSprite;
