@@ -9,14 +9,14 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job of ../shared/JOBS.md, played with held keys through the start's scene and the
-/// engine's frame loop, then the rule cases each job rests on.
+/// One test a feature of the game, played with held keys through the start's scene and the
+/// engine's frame loop, then the rule cases each feature rests on.
 /// </summary>
-public class JobTests
+public class GameTests
 {
     private readonly StringWriter output = new StringWriter();
 
-    public JobTests()
+    public GameTests()
     {
         Console.SetOut(output);
         Console.SetError(TextWriter.Null);
